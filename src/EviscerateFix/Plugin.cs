@@ -57,10 +57,10 @@ namespace EviscerateFix
                             List<Collider> collidersList = new List<Collider>();
                             foreach (Collider collider in colliders)
                             {
-                                RoR2.HurtBox component = collider.GetComponent<RoR2.HurtBox>();
-                                if (component && component.healthComponent != self.healthComponent)
+                                RoR2.HurtBox hurtBox = collider.GetComponent<RoR2.HurtBox>();
+                                if (hurtBox && hurtBox.healthComponent != self.healthComponent)
                                 {
-                                    if (component.teamIndex != self.GetTeam())
+                                    if (hurtBox.teamIndex != self.GetTeam())
                                     {
                                         collidersList.Add(collider);
                                     }
